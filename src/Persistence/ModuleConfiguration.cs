@@ -1,0 +1,65 @@
+using System.Diagnostics.CodeAnalysis;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata.Builders;
+using dalrimex.Licensing.Core.Domain.Modules;
+
+namespace dalrimex.Licensing.Core.Persistence;
+
+/// <summary>
+/// Abstract base class. Concrete subclasses supply the module entity type.
+/// </summary>
+[SuppressMessage("ReSharper", "ClassNeverInstantiated.Global")]
+public abstract class ModuleConfiguration<TModule> : IEntityTypeConfiguration<TModule>
+    where TModule : class, IModule
+{
+    /// <summary>
+    /// Maps the table, then the shared columns. Overrides can reuse ConfigureEntity.
+    /// </summary>
+    public virtual void Configure(EntityTypeBuilder<TModule> builder)
+    {
+        builder.ToTable(Table.Name, Table.Schema);
+
+        ConfigureEntity(builder);
+    }
+
+    protected void ConfigureEntity(EntityTypeBuilder<TModule> builder)
+    {
+        builder.HasKey(t => t.Id);
+
+        // The database generates the key with uuid_generate_v4() when an insert omits it.
+        builder.Property(t => t.Id)
+            .HasColumnName(Columns.Id)
+            .IsRequired()
+            .HasDefaultValueSql("uuid_generate_v4()");
+
+        builder.Property(t => t.ProductId)
+            .HasColumnName(Columns.ProductId)
+            .IsRequired();
+
+        builder.Property(t => t.Name)
+            .HasColumnName(Columns.Name)
+            .IsRequired();
+
+        // "Order" is a reserved SQL word, so raw SQL must quote this column.
+        builder.Property(t => t.Order)
+            .HasColumnName(Columns.Order)
+            .IsRequired();
+    }
+
+    internal struct Table
+    {
+        public const string Schema = "licensing";
+        public const string Name = "Module";
+    }
+
+    /// <summary>
+    /// Names keep their casing, so raw SQL must quote them, for example "licensing"."Module".
+    /// </summary>
+    internal struct Columns
+    {
+        public const string Id = "Id";
+        public const string ProductId = "ProductId";
+        public const string Name = "Name";
+        public const string Order = "Order";
+    }
+}
