@@ -47,7 +47,7 @@ public class ClientLevelConsumerServiceBase<TClientLevel> : IClientLevelConsumer
         return entityToUpdate;
     }
 
-    public virtual async Task<(IEnumerable<IClientLevel> newEntities, IEnumerable<IClientLevel> updatedEntities)>
+    public virtual async Task<(IEnumerable<IClientLevel>, IEnumerable<IClientLevel>)>
         AddOrUpdateRangeAsync<TMessage, TData>
         (TMessage message, CancellationToken cancellationToken)
         where TMessage : IDataMessage<TData> where TData : IClientLevel

@@ -58,7 +58,7 @@ public class ContractConsumerServiceBase<TContract> : IContractConsumerService w
 	}
 
 	/// <inheritdoc />
-	public virtual async Task<(IEnumerable<IContract> created, IEnumerable<IContract> updated)>
+	public virtual async Task<(IEnumerable<IContract>, IEnumerable<IContract>)>
 		AddOrUpdateRangeAsync<TMessage, TData>(TMessage message, CancellationToken cancellationToken)
 		where TMessage : IDataMessage<TData> where TData : IContract
 	{

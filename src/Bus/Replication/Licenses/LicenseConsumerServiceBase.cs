@@ -43,7 +43,7 @@ namespace dalrimex.Licensing.Core.Bus.Replication.Licenses
             return entity;
         }
 
-        public virtual async Task<(IEnumerable<ILicense> Created, IEnumerable<ILicense> Updated)>
+        public virtual async Task<(IEnumerable<ILicense>, IEnumerable<ILicense>)>
             AddOrUpdateRangeAsync<TMessage, TData>(TMessage message, CancellationToken cancellationToken)
             where TMessage : IDataMessage<TData>
             where TData : ILicense

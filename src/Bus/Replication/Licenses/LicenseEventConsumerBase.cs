@@ -1,9 +1,7 @@
-using dalrimex.Bus.Contracts.Abstractions.Events;
 using dalrimex.Bus.Replication;
 using dalrimex.Bus.Saga.Services;
 using dalrimex.Core;
 using dalrimex.Licensing.Core.Domain.Licenses;
-using dalrimex.Licensing.Core.Services.Differentiators;
 using MassTransit;
 
 namespace dalrimex.Licensing.Core.Bus.Replication.Licenses;

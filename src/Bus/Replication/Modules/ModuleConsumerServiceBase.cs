@@ -43,7 +43,7 @@ public class ModuleConsumerServiceBase<TModule> : IModuleConsumerService
         return entity;
     }
 
-    public virtual async Task<(IEnumerable<IModule> added, IEnumerable<IModule> updated)> AddOrUpdateRangeAsync<TMessage, TData>(TMessage message, CancellationToken cancellationToken) where TMessage : IDataMessage<TData> where TData : IModule
+    public virtual async Task<(IEnumerable<IModule>, IEnumerable<IModule>)> AddOrUpdateRangeAsync<TMessage, TData>(TMessage message, CancellationToken cancellationToken) where TMessage : IDataMessage<TData> where TData : IModule
     {
         // One query loads only the stored rows whose Id appears in the batch.
         var dbEntities = await DbContext.Set<TModule>().Where(x => message.Data.Select(x => x.Id).Contains(x.Id)).ToListAsync(cancellationToken);

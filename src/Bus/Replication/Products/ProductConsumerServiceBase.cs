@@ -43,7 +43,7 @@ namespace dalrimex.Licensing.Core.Bus.Replication.Products
             return entity;
         }
 
-        public virtual async Task<(IEnumerable<IProduct> EntitiesAdded, IEnumerable<IProduct> EntitiesUpdated)> AddOrUpdateRangeAsync<TMessage, TData>
+        public virtual async Task<(IEnumerable<IProduct>, IEnumerable<IProduct>)> AddOrUpdateRangeAsync<TMessage, TData>
             (TMessage message, CancellationToken cancellationToken)
             where TMessage : IDataMessage<TData>
             where TData : IProduct

@@ -25,7 +25,7 @@ namespace dalrimex.Licensing.Core.Bus.Replication.Transactions
             /// </summary>
             /// <param name="sagaBusContext">The SAGA and service bus context.</param>
             /// <param name="consumerService">The service handling the actual addition of the transaction to the collection.</param>
-            public Created(Bus.Saga.Services.SagaBusContext sagaBusContext, ITransactionConsumerService consumerService) : base(sagaBusContext)
+            public Created(dalrimex.Bus.Saga.Services.SagaBusContext sagaBusContext, ITransactionConsumerService consumerService) : base(sagaBusContext)
             {
                 _consumerService = consumerService;
             }
@@ -56,7 +56,7 @@ namespace dalrimex.Licensing.Core.Bus.Replication.Transactions
             /// </summary>
             /// <param name="sagaBusContext">The SAGA and service bus context.</param>
             /// <param name="consumerService">The service handling the actual update of the transaction to the collection.</param>
-            public Updated(Bus.Saga.Services.SagaBusContext sagaBusContext, ITransactionConsumerService consumerService) : base(sagaBusContext)
+            public Updated(dalrimex.Bus.Saga.Services.SagaBusContext sagaBusContext, ITransactionConsumerService consumerService) : base(sagaBusContext)
             {
                 _consumerService = consumerService;
             }
@@ -86,7 +86,7 @@ namespace dalrimex.Licensing.Core.Bus.Replication.Transactions
             /// </summary>
             /// <param name="sagaBusContext">The SAGA and service bus context.</param>
             /// <param name="consumerService">The service handling the actual removal of the transaction from the collection.</param>
-            public Deleted(Bus.Saga.Services.SagaBusContext sagaBusContext, ITransactionConsumerService consumerService) : base(sagaBusContext)
+            public Deleted(dalrimex.Bus.Saga.Services.SagaBusContext sagaBusContext, ITransactionConsumerService consumerService) : base(sagaBusContext)
             {
                 _consumerService = consumerService;
             }
@@ -116,7 +116,7 @@ namespace dalrimex.Licensing.Core.Bus.Replication.Transactions
             /// </summary>
             /// <param name="sagaBusContext">The SAGA and service bus context.</param>
             /// <param name="consumerService">The service handling the actual addition of the range of transactions to the collection.</param>
-            public BulkCreated(Bus.Saga.Services.SagaBusContext sagaBusContext, ITransactionConsumerService consumerService) : base(sagaBusContext)
+            public BulkCreated(dalrimex.Bus.Saga.Services.SagaBusContext sagaBusContext, ITransactionConsumerService consumerService) : base(sagaBusContext)
             {
                 _consumerService = consumerService;
             }
@@ -147,7 +147,7 @@ namespace dalrimex.Licensing.Core.Bus.Replication.Transactions
             /// </summary>
             /// <param name="sagaBusContext">The SAGA and service bus context.</param>
             /// <param name="consumerService">The service handling the actual update of the range of transactions to the collection.</param>
-            public BulkUpdated(Bus.Saga.Services.SagaBusContext sagaBusContext, ITransactionConsumerService consumerService) : base(sagaBusContext)
+            public BulkUpdated(dalrimex.Bus.Saga.Services.SagaBusContext sagaBusContext, ITransactionConsumerService consumerService) : base(sagaBusContext)
             {
                 _consumerService = consumerService;
             }
@@ -177,7 +177,7 @@ namespace dalrimex.Licensing.Core.Bus.Replication.Transactions
             /// </summary>
             /// <param name="sagaBusContext">The SAGA and service bus context.</param>
             /// <param name="consumerService">The service handling the actual removal of the range of transactions from the collection.</param>
-            public BulkDeleted(Bus.Saga.Services.SagaBusContext sagaBusContext, ITransactionConsumerService consumerService) : base(sagaBusContext)
+            public BulkDeleted(dalrimex.Bus.Saga.Services.SagaBusContext sagaBusContext, ITransactionConsumerService consumerService) : base(sagaBusContext)
             {
                 _consumerService = consumerService;
             }

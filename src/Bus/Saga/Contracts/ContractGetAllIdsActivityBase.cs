@@ -1,4 +1,4 @@
-using ContractGetAll;
+using static dalrimex.Licensing.Core.Bus.Saga.Contracts.ContractGetAll;
 using dalrimex.Bus.Saga;
 using dalrimex.Bus.Saga.Persistence;
 using dalrimex.Licensing.Core.Domain.Contracts;
