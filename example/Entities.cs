@@ -6,6 +6,7 @@ using dalrimex.Licensing.Core.Domain.Products;
 using dalrimex.Licensing.Core.Domain.Transactions;
 using dalrimex.Licensing.Core.Persistence;
 using ClientServiceLevel = dalrimex.Licensing.Core.Domain.Contracts.ClientServiceLevel;
+using LevelOfClient = dalrimex.Licensing.Core.Domain.ClientLevels.ClientServiceLevel;
 
 namespace dalrimex.Licensing.Example;
 
@@ -65,7 +66,7 @@ public record ClientLevel : IClientLevel
 {
     public Guid Id { get; set; }
     public Guid ClientId { get; set; }
-    public Core.Domain.ClientLevels.ClientServiceLevel ServiceLevel { get; set; }
+    public LevelOfClient ServiceLevel { get; set; }
     public DateTime StartDate { get; set; }
     public DateTime? EndDate { get; set; }
 }

@@ -136,7 +136,6 @@ void Print(string heading)
     }
 }
 
-
 /// <summary>
 /// Counts each consumed message, so the example waits for consumption instead of sleeping.
 /// </summary>
