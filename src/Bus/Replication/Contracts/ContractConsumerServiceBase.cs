@@ -114,13 +114,12 @@ public class ContractConsumerServiceBase<TContract> : IContractConsumerService w
 	public virtual async Task<bool> RemoveRangeAsync(IEnumerable<Guid> ids,
 		CancellationToken cancellationToken)
 	{
-		var ctx = DbContext;
-		var entity =
+		var entities =
 			await DbContext.Set<TContract>()
 				.WithSpecification(new ContractByIdSpec(ids)).ToListAsync(cancellationToken);
 
 		// Ids with no stored row are skipped without error.
-		ctx.RemoveRange(entity);
+		DbContext.RemoveRange(entities);
 
 		await DbContext.SaveChangesAsync(cancellationToken);
 		return true;

@@ -76,7 +76,7 @@ namespace dalrimex.Licensing.Core.Bus.Replication.Licenses
             await DbContext.AddRangeAsync(created, cancellationToken);
             await DbContext.SaveChangesAsync(cancellationToken);
 
-            return (Created: created, Updated: updated);
+            return (created, updated);
         }
 
         public virtual async Task<bool> RemoveAsync(Guid id, CancellationToken cancellationToken)
@@ -97,12 +97,11 @@ namespace dalrimex.Licensing.Core.Bus.Replication.Licenses
 
         public virtual async Task<bool> RemoveRangeAsync(IEnumerable<Guid> ids, CancellationToken cancellationToken)
         {
-            var dbContext = DbContext;
             var queriedEntities = await DbContext.Set<TLicense>()
                 .WithSpecification(new LicenseByIdSpec(ids))
                 .ToListAsync(cancellationToken);
 
-            dbContext.RemoveRange(queriedEntities);
+            DbContext.RemoveRange(queriedEntities);
             await DbContext.SaveChangesAsync(cancellationToken);
 
             return true;

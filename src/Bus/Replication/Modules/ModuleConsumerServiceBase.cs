@@ -56,9 +56,9 @@ public class ModuleConsumerServiceBase<TModule> : IModuleConsumerService
         foreach (var entityToUpdate in message.Data.Except(entitiesToBeAdded))
         {
             // Every remaining item has a loaded row with the same Id.
-            var map = dbEntities.First(s => s.Id == entityToUpdate.Id);
-            Mapper.Map<TData, TModule>(entityToUpdate, map);
-            updated.Add(map);
+            var dbEntity = dbEntities.First(s => s.Id == entityToUpdate.Id);
+            Mapper.Map<TData, TModule>(entityToUpdate, dbEntity);
+            updated.Add(dbEntity);
         }
 
         await DbContext.AddRangeAsync(added, cancellationToken);
@@ -82,10 +82,9 @@ public class ModuleConsumerServiceBase<TModule> : IModuleConsumerService
 
     public virtual async Task<bool> RemoveRangeAsync(IEnumerable<Guid> ids, CancellationToken cancellationToken)
     {
-        var dbContext = DbContext;
         // Ids without a stored row are skipped, and an empty id list removes nothing.
         var entities = await DbContext.Set<TModule>().WithSpecification(new ModuleByIdSpec(ids)).ToListAsync(cancellationToken);
-        dbContext.RemoveRange(entities);
+        DbContext.RemoveRange(entities);
         await DbContext.SaveChangesAsync(cancellationToken);
         return true;
     }
