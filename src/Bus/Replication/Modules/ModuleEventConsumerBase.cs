@@ -85,12 +85,12 @@ public static class ModuleEventConsumerBase
     }
 
     /// <summary>
-    /// The result tuple keeps the created and sent modules apart, so callers can tell what was
-    /// stored from what arrived on the bus.
+    /// The result tuple keeps the created and updated modules apart, so callers can tell which
+    /// were inserted and which already existed.
     /// </summary>
     public class
         BulkCreated : MessageConsumerBase<ModuleEvent.BulkCreated<ModuleEvent.Created>,
-            (IEnumerable<IModule> created, IEnumerable<IModule> sent)>
+            (IEnumerable<IModule> created, IEnumerable<IModule> updated)>
     {
         private readonly IModuleConsumerService _consumerService;
 
@@ -103,7 +103,7 @@ public static class ModuleEventConsumerBase
 
 
         public override Task<(IEnumerable<IModule> created,
-                IEnumerable<IModule> sent)>
+                IEnumerable<IModule> updated)>
             Consume(ConsumeContext<ModuleEvent.BulkCreated<ModuleEvent.Created>> context)
         {
             // The two type arguments name the bulk envelope and its item type. They must match the
@@ -117,7 +117,7 @@ public static class ModuleEventConsumerBase
 
     public class
         BulkUpdated : MessageConsumerBase<ModuleEvent.BulkUpdated<ModuleEvent.Updated>,
-            (IEnumerable<IModule> created, IEnumerable<IModule> sent)>
+            (IEnumerable<IModule> created, IEnumerable<IModule> updated)>
     {
         private readonly IModuleConsumerService _consumerService;
 
@@ -130,11 +130,11 @@ public static class ModuleEventConsumerBase
 
 
         public override Task<(IEnumerable<IModule> created,
-                IEnumerable<IModule> sent)>
+                IEnumerable<IModule> updated)>
             Consume(ConsumeContext<ModuleEvent.BulkUpdated<ModuleEvent.Updated>> context)
         {
             // Bulk updates also use AddOrUpdateRangeAsync, so the result has the same created and
-            // sent shape as BulkCreated.
+            // updated shape as BulkCreated.
             return base.Consume(context,
                 ctx => _consumerService
                     .AddOrUpdateRangeAsync<ModuleEvent.BulkUpdated<ModuleEvent.Updated>,

@@ -66,9 +66,9 @@ public class TransactionConsumerServiceBase<TTransaction> :
         // a match.
         foreach (var entityToUpdate in message.Data.Except(newEntries))
         {
-            var s = dbEntities.First(s => s.Id == entityToUpdate.Id);
-            Mapper.Map(entityToUpdate, s);
-            updatedEntities.Add(s);
+            var dbEntity = dbEntities.First(s => s.Id == entityToUpdate.Id);
+            Mapper.Map(entityToUpdate, dbEntity);
+            updatedEntities.Add(dbEntity);
         }
 
         // Only the new entities are added; updated ones are already tracked, so the single
